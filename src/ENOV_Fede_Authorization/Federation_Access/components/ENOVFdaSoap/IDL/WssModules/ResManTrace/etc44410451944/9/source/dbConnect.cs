@@ -1,0 +1,568 @@
+using com.quavanex.catjsystem.catjsymonitor;
+using com.quavanex.catjsystem.catjsysso;
+using com.quavanex.enovfederationaccess.enovfedeutils;
+using java.io;
+using java.sql;
+using java.util;
+using Connection = com.quavanex.catjsystem.catjdbc.Connection;
+using PreparedStatement = com.quavanex.catjsystem.catjdbc.PreparedStatement;
+using Statement = com.quavanex.catjsystem.catjdbc.Statement;
+
+namespace com.quavanex.enovfederationaccess.enovfdasoap
+{
+	public partial class dbConnect : GenericConnect, IFavoritesPersistency
+	{
+		private static java.util.Hashtable Equivalence = null;
+
+		private static java.util.Hashtable EquivalenceTable = null;
+
+		private static java.util.Hashtable EquivalenceRetour = null;
+
+		private bool inittable;
+
+		private static string ODTPREFIX;
+
+		private static CATIMonitor _trace = CATMonitor.getMonitor(typeof(dbConnect));
+
+		public dbConnect()
+		{
+			inittable = false;
+		}
+
+		private void ExecRequest(
+		  string sqlrequest)
+		{
+			if (_trace.isTracing(0))
+				_trace.traceText(new System.Text.StringBuilder().Append("Called ExecRequest(").Append(sqlrequest).Append(")").ToString());
+			Statement statement = null;
+			if (this.con == null)
+			{
+				_trace.traceText("con is null");
+				if (!this.connection())
+					_trace.traceText("con is null");
+				else
+					_trace.traceText("connection has been initialized");
+			}
+			try
+			{
+				statement = this.con.createStatement();
+				statement.executeUpdate(sqlrequest);
+				return;
+			}
+			catch (SQLException t)
+			{
+				_trace.traceText(new System.Text.StringBuilder().Append("erreur ds ExecRequest=").Append(t).ToString());
+				throw;
+			}
+			finally
+			{
+				try
+				{
+					if (statement != null)
+						statement.close();
+				}
+				catch (SQLException t_1)
+				{
+					t_1.printStackTrace();
+					throw;
+				}
+			}
+		}
+
+		private System.Text.StringBuilder prepareGenericGet(
+		  string table,
+		  string tableInstName,
+		  ENOVCondition[] tabCondition,
+		  string[] output)
+		{
+			if (_trace.isTracing(0))
+				_trace.traceText(new System.Text.StringBuilder().Append("Called genericGet(").Append(table).Append(",")
+					.Append(tabCondition).
+					Append(",").
+					Append(output).Append(")")
+					.ToString());
+			System.Text.StringBuilder stringbuilder = new System.Text.StringBuilder("Select");
+			bool flag = tableInstName != null && tableInstName.Length > 0;
+			for (int i = 0; i < output.Length; i++)
+			{
+				if (output.Length > (i + 1))
+				{
+					stringbuilder.Append(' ');
+					if (flag)
+					{
+						stringbuilder.Append(tableInstName);
+						stringbuilder.Append('.');
+					}
+					if (table.Equals("WSCHILDF") && string.Equals(getArgs(output[i]), "WSCHILDID", System.StringComparison.OrdinalIgnoreCase))
+						stringbuilder.Append("WCID,");
+					else
+					{
+						stringbuilder.Append(getArgs(
+							output[i]));
+						stringbuilder.Append(',');
+					}
+				}
+				if (output.Length != i + 1)
+					continue;
+				stringbuilder.Append(' ');
+				if (flag)
+				{
+					stringbuilder.Append(tableInstName);
+					stringbuilder.Append('.');
+				}
+				if (table.Equals("WSCHILDF") && string.Equals(getArgs(output[i]), "WSCHILDID", System.StringComparison.OrdinalIgnoreCase))
+					stringbuilder.Append("WCID ");
+				else
+				{
+					stringbuilder.Append(getArgs(output[i]));
+					stringbuilder.Append(' ');
+				}
+			}
+
+			stringbuilder.Append("from ");
+			stringbuilder.Append(getArgsTable(table));
+			if (flag)
+			{
+				stringbuilder.Append(' ');
+				stringbuilder.Append(tableInstName);
+			}
+			if (tabCondition.Length > 0)
+			{
+				stringbuilder.Append(" where ");
+				for (int j = 0; j < tabCondition.Length; j++)
+				{
+					string s = getArgs(tabCondition[j].getCondition());
+					if (tabCondition.Length > (j + 1))
+					{
+						string s_2 = getArgs(tabCondition[j].getName());
+						if (flag)
+						{
+							stringbuilder.Append(tableInstName);
+							stringbuilder.Append('.');
+						}
+						if (table.Equals("WSCHILDF") && s_2.Equals("WSFATHERID"))
+							stringbuilder.Append("WFID ");
+						else if (table.Equals("WSCHILDF") && s_2.Equals("WSCHILDID"))
+							stringbuilder.Append("WCID ");
+						else
+						{
+							stringbuilder.Append(s_2);
+							stringbuilder.Append(' ');
+						}
+						stringbuilder.Append(s);
+						stringbuilder.Append(" '");
+						stringbuilder.Append(EscapeSqlLiteral(tabCondition[j].getValue())
+							);
+						stringbuilder.Append("'  and ");
+					}
+					if (tabCondition.Length != j + 1)
+						continue;
+					if (flag)
+					{
+						stringbuilder.Append(tableInstName);
+						stringbuilder.Append('.');
+					}
+					string s_3 = getArgs(tabCondition[j].getName());
+					if (table.Equals("WSCHILDF") && s_3.Equals("WSFATHERID"))
+						stringbuilder.Append("WFID ");
+					else if (table.Equals("WSCHILDF") && s_3.Equals("WSCHILDID"))
+						stringbuilder.Append("WCID ");
+					else
+					{
+						stringbuilder.Append(s_3);
+						stringbuilder.Append(' ');
+					}
+					stringbuilder.Append(s);
+					stringbuilder.Append(" '");
+					stringbuilder.Append(EscapeSqlLiteral(tabCondition[j].getValue())
+						);
+					stringbuilder.Append("'");
+				}
+
+			}
+			return stringbuilder;
+		}
+
+		private static string EscapeSqlLiteral(object value)
+		{
+			return value == null ? null : value.ToString().Replace("'", "''");
+		}
+
+		public virtual void genericAdd(
+		  string table,
+		  Hashtable input)
+		{
+			if (_trace.isTracing(0))
+				_trace.traceText(new System.Text.StringBuilder().Append("Called genericAdd(").Append(table).Append(",")
+					.Append(input).
+					Append(")")
+					.ToString());
+			PreparedStatement preparedstatement = null;
+			SQLException t = null;
+			System.Text.StringBuilder stringbuilder;
+			string s;
+			Enumeration enumeration;
+			int i;
+			int i_4_;
+			int i_5_;
+			ByteArrayInputStream bytearrayinputstream;
+			int i_7_;
+			long l;
+			try
+			{
+				stringbuilder = new System.Text.StringBuilder("Insert into ");
+				stringbuilder.Append(getArgsTable(table));
+				stringbuilder.Append(" (");
+				enumeration = input.keys();
+				for (i = 0; i < input.size(); i++)
+				{
+					s = (string) (enumeration.nextElement());
+					stringbuilder.Append(' ');
+					stringbuilder.Append(getArgs((s)));
+					if (input.size() > i + 1)
+						stringbuilder.Append(",");
+					if (input.size() == i + 1)
+						stringbuilder.Append(")");
+				}
+
+				stringbuilder.Append(" values (");
+				for (i_4_ = 0; i_4_ < input.size(); i_4_++)
+				{
+					if (input.size() > i_4_ + 1)
+						stringbuilder.Append(" ?,");
+					if (input.size() == i_4_ + 1)
+						stringbuilder.Append(" ?)");
+				}
+
+				if (this.con == null)
+				{
+					_trace.traceText("con is null");
+					if (!this.connection())
+						_trace.traceText("con is null");
+					else
+						_trace.traceText("connection has been initialized");
+				}
+				preparedstatement = this.con.prepareStatement(stringbuilder.ToString());
+				enumeration = input.keys();
+				for (i_5_ = 0; i_5_ < input.size(); i_5_++)
+				{
+					s = (string) (enumeration.nextElement());
+					if (input.@get(s) is sbyte[])
+					{
+						string s_8_ = CATBase64Utils.encode((sbyte[]) (input
+							.@get(s)));
+						bytearrayinputstream = new ByteArrayInputStream(
+							com.ms.vjsharp.lang.StringImpl.getBytes(s_8_));
+						i_7_ = bytearrayinputstream.available();
+						preparedstatement.setBinaryStream(i_5_ + 1,
+							bytearrayinputstream, i_7_);
+					}
+					else if (input.@get(s) is string)
+						preparedstatement.setString(i_5_ + 1,
+							(string) (input
+								.@get(s)));
+					else if (input.@get(s) is Timestamp)
+					{
+						l = ((java.util.Date) (Timestamp) (input.@get(s)))
+							.getTime();
+						Timestamp timestamp = new Timestamp(l);
+						preparedstatement.setTimestamp(i_5_ + 1,
+							timestamp);
+					}
+					else if (input.@get(s) is java.util.Date)
+					{
+						long l_11_ = ((java.util.Date) (input.@get(s))).getTime();
+						java.sql.Date date_12_ = new java.sql.Date(l_11_);
+						preparedstatement.setDate(i_5_ + 1,
+							date_12_);
+					}
+				}
+
+				preparedstatement.executeUpdate();
+				return;
+			}
+			catch (SQLException sqle)
+			{
+				if ((string.Equals(sqle.getSQLState(), "42S02", System.StringComparison.OrdinalIgnoreCase)
+					&& sqle.getErrorCode() == -204
+					|| string.Equals(sqle.getSQLState(), "42S22", System.StringComparison.OrdinalIgnoreCase)
+					&& sqle.getErrorCode() == -206)
+					&& !inittable)
+				{
+					createTableWS();
+					createViewWS();
+					inittable = true;
+					genericAdd(table, input);
+				}
+				else
+				{
+					sqle.printStackTrace();
+					t = sqle;
+				}
+			}
+			finally
+			{
+				try
+				{
+					if (preparedstatement != null)
+						preparedstatement.close();
+				}
+				catch (SQLException sqle_13_)
+				{
+					sqle_13_.printStackTrace();
+					if (t == null)
+						t = sqle_13_;
+				}
+				finally
+				{
+					if (t != null)
+						throw (t);
+				}
+			}
+		}
+
+		public virtual void createTableWS()
+		{
+			_trace.traceText("Called createTableWS()");
+			SQLException t = null;
+			try
+			{
+				string s = new System.Text.StringBuilder().Append("CREATE TABLE ")
+					.Append(ODTPREFIX)
+					.
+					Append("DOCUMENT  (  \"DID\" VARCHAR(512) NOT NULL,").Append("\"DCHECK\" VARCHAR(50) ,").Append("\"DPATH\" CLOB(1048576) NOT LOGGED ,").Append("\"DNAME\" VARCHAR(512) NOT NULL ,").Append("\"DCREATEUID\" VARCHAR(100) NOT NULL ,").Append("\"DCREATEDATE\" DATE NOT NULL ,")
+					.
+					Append("\"DBLOB\" BLOB(41943040) NOT LOGGED,").Append("\"ICON\" VARCHAR(254) ,").Append("\"MIMETYPE\" VARCHAR(50),").Append("\"DOCSIZE\" VARCHAR(50),").Append("\"DTIMESTAMP\" TIMESTAMP)")
+					.
+					ToString();
+				string s_14_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+					.Append(ODTPREFIX)
+					.
+					Append("WORKSPACE  (").Append("\"WID\" VARCHAR(512) NOT NULL , ").Append("\"WNAME\" VARCHAR(512) NOT NULL , ").Append("\"WOWNERID\" VARCHAR(100) NOT NULL , ").Append("\"WCREATEDATE\" DATE NOT NULL , ")
+					.
+					Append("\"ACL\" BLOB(1048576) NOT LOGGED  , ").Append("\"URL\" VARCHAR(254) , ").Append("\"ICONPATH\" VARCHAR(350) , ").Append("\"WLOCK\" VARCHAR(2) , ")
+					.
+					Append("\"ISEXPOSED\" VARCHAR(2),").Append("\"ROOT\" VARCHAR(2), ").Append("\"SHORT_DESC\" CLOB(1048576) NOT LOGGED, ").Append("\"LONG_DESC\" CLOB(1048576) NOT LOGGED )")
+					.
+					ToString();
+				string s_15_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+					.Append(ODTPREFIX)
+					.
+					Append("CONTAIN  (").Append("\"DID\" VARCHAR(512) NOT NULL , ").Append("\"WID\" VARCHAR(512) NOT NULL , ").Append("\"DTIMESTAMP\" TIMESTAMP)")
+					.
+					ToString();
+				string s_16_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+					.Append(ODTPREFIX)
+					.
+					Append("WSUSER  (").Append("\"WID\" VARCHAR(512) NOT NULL, ").Append("\"UID\" VARCHAR(512) NOT NULL )")
+					.
+					ToString();
+				string s_17_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+					.Append(ODTPREFIX)
+					.
+					Append("WSHIERAR  (").Append("\"WSFATHERID\" VARCHAR(512) NOT NULL, ").Append("\"WSCHILDID\" VARCHAR(512) NOT NULL )")
+					.
+					ToString();
+				if (this.con == null)
+				{
+					_trace.traceText("con is null");
+					if (!this.connection())
+					{
+						_trace.traceText("con is null");
+						return;
+					}
+					_trace.traceText("connection has been initialized");
+				}
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("DOCUMENT")
+					.
+					ToString()))
+					this.ExecRequest(s);
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WORKSPACE")
+					.
+					ToString()))
+					this.ExecRequest(s_14_);
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("CONTAIN")
+					.
+					ToString()))
+					this.ExecRequest(s_15_);
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSUSER")
+					.
+					ToString()))
+					this.ExecRequest(s_16_);
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSHIERAR")
+					.
+					ToString()))
+					this.ExecRequest(s_17_);
+			}
+			catch (SQLException sqle_20_)
+			{
+				sqle_20_.printStackTrace();
+				t = sqle_20_;
+			}
+			_trace.traceText("trying to migrate tables...");
+			try
+			{
+				string s = new System.Text.StringBuilder().Append("ALTER TABLE ")
+											   .Append(ODTPREFIX)
+											   .
+											   Append("DOCUMENT ")
+											   .Append("DROP COLUMN \"DRIVER\"")
+											   .ToString();
+				string s_21_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+												.Append(ODTPREFIX)
+												.
+												Append("DOCUMENT ")
+												.Append("DROP COLUMN \"V4DEST\"")
+												.ToString();
+				string s_22_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+												.Append(ODTPREFIX)
+												.
+												Append("DOCUMENT ")
+												.Append("DROP COLUMN \"CSSLEVEL\"")
+												.ToString();
+				string s_23_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+									   .Append(ODTPREFIX)
+									   .
+									   Append("DOCUMENT ")
+									   .Append("DROP COLUMN \"URL_ENCODED\"")
+									   .ToString();
+				this.ExecRequest(s);
+				this.ExecRequest(s_21_);
+				this.ExecRequest(s_22_);
+				this.ExecRequest(s_23_);
+			}
+			catch (SQLException)
+			{
+			}
+			try
+			{
+				string s = new System.Text.StringBuilder().Append("ALTER TABLE ")
+											   .Append(ODTPREFIX)
+											   .
+											   Append("DOCUMENT ")
+											   .Append("ADD COLUMN DTIMESTAMP TIMESTAMP")
+											   .ToString();
+				this.ExecRequest(s);
+				string s_26_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+												.Append(ODTPREFIX)
+												.
+												Append("CONTAIN ")
+												.Append("ADD COLUMN DTIMESTAMP TIMESTAMP")
+												.ToString();
+				this.ExecRequest(s_26_);
+			}
+			catch (SQLException)
+			{
+			}
+			try
+			{
+				string s = new System.Text.StringBuilder().Append("DROP VIEW ")
+											   .Append(ODTPREFIX)
+											   .
+											   Append("DOCF")
+											   .ToString();
+				this.ExecRequest(s);
+			}
+			catch (SQLException)
+			{
+			}
+			try
+			{
+				string s = new System.Text.StringBuilder().Append("CREATE TABLE ")
+											   .Append(ODTPREFIX)
+											   .
+											   Append("DOCMETA  (").Append("\"DID\" VARCHAR(512) NOT NULL, ")
+											   .Append("\"DMETA\" VARCHAR(512) NOT NULL )")
+											   .ToString();
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("DOCMETA")
+					.
+					ToString()))
+					this.ExecRequest(s);
+				java.lang.System.@out.println("...tables successfully created");
+			}
+			catch (SQLException sqle_34_)
+			{
+				sqle_34_.printStackTrace();
+				t = sqle_34_;
+			}
+			if (t != null)
+				throw (t);
+		}
+
+		public virtual void createViewWS()
+		{
+			_trace.traceText("Called createViewWS()");
+			SQLException t = null;
+			try
+			{
+				string s = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("wschildf (WFID,WCID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ROOT,SHORT_DESC,LONG_DESC) ")
+					.
+					Append("as select WSFATHERID,WSCHILDID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ROOT,SHORT_DESC,LONG_DESC ")
+					.
+					Append("from ")
+					.Append(ODTPREFIX).Append("wshierar wsh, ").Append(ODTPREFIX).Append("workspace ws where wsh.WSCHILDID=ws.wid")
+					.
+					ToString();
+				string s_35_ = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("docf (WID,DID,DPATH,DNAME,DCHECK,DCREATEUID,DCREATEDATE,DBLOB,MIMETYPE,DOCSIZE,DTIMESTAMP) ")
+					.
+					Append("as select contain.WID,contain.DID,DPATH,DNAME,DCHECK,DCREATEUID,DCREATEDATE,DBLOB,MIMETYPE,DOCSIZE, contain.DTIMESTAMP ")
+					.
+					Append("from ")
+					.Append(ODTPREFIX).Append("contain contain,").Append(ODTPREFIX).Append("document doc where contain.did=doc.did")
+					.
+					ToString();
+				string s_36_ = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("wsuf (WFID,WCID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ISEXPOSED,SHORT_DESC,LONG_DESC) ")
+					.
+					Append("as select WSFATHERID,WSCHILDID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ISEXPOSED,SHORT_DESC,LONG_DESC ")
+					.
+					Append("from ")
+					.Append(ODTPREFIX).Append("wshierar wsh,").Append(ODTPREFIX).Append("workspace ws where wsh.WSCHILDID=ws.wid")
+					.
+					ToString();
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSCHILDF")
+					.
+					ToString()))
+					this.ExecRequest(s);
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("DOCF")
+					.
+					ToString()))
+					this.ExecRequest(s_35_);
+				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSUF")
+					.
+					ToString()))
+					this.ExecRequest(s_36_);
+			}
+			catch (SQLException sqle_40_)
+			{
+				sqle_40_.printStackTrace();
+				t = sqle_40_;
+			}
+			if (t != null)
+				throw (t);
+		}
+
+		private string getArgs(string arg)
+		{
+			return (string) (Equivalence.@get(arg));
+		}
+
+		private string getArgsTable(string arg)
+		{
+			string s = (string) (EquivalenceTable.@get(arg));
+			return new System.Text.StringBuilder().Append(ODTPREFIX).Append(s).ToString();
+		}
+
+		private string getArgsRetour(string arg)
+		{
+			return (string) (EquivalenceRetour.@get(arg));
+		}
+
+	}
+
+	public abstract class GenericConnect
+	{
+		public com.quavanex.catjsystem.CATSetting _settings;
+
+		public Connection con;
+	}
+}
