@@ -6,6 +6,7 @@ using java.sql;
 using java.util;
 using Connection = com.quavanex.catjsystem.catjdbc.Connection;
 using PreparedStatement = com.quavanex.catjsystem.catjdbc.PreparedStatement;
+using ResultSet = com.quavanex.catjsystem.catjdbc.ResultSet;
 using Statement = com.quavanex.catjsystem.catjdbc.Statement;
 
 namespace com.quavanex.enovfederationaccess.enovfdasoap
@@ -27,6 +28,25 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 		public dbConnect()
 		{
 			inittable = false;
+		}
+
+		static dbConnect()
+		{
+			fillEquivalence(Equivalence = new Hashtable(), EquivalenceTable = new Hashtable(), EquivalenceRetour = new Hashtable());
+		}
+
+		public virtual bool connection()
+		{
+			try
+			{
+				this.con = new Connection(_settings.getValue("url"), _settings.getValue("user"), _settings.getValue("password"));
+				return true;
+			}
+			catch (SQLException t)
+			{
+				_trace.traceText(new System.Text.StringBuilder().Append("erreur ds connection=").Append(t).ToString());
+				return false;
+			}
 		}
 
 		private void ExecRequest(
@@ -188,6 +208,43 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 			return value == null ? null : value.ToString().Replace("'", "''");
 		}
 
+		public virtual ENOVContainer genericGet(
+		  string table,
+		  ENOVCondition[] tabCondition,
+		  string[] output)
+		{
+			ENOVContainer enovcontainer = new ENOVContainer();
+			Statement statement = null;
+			try
+			{
+				statement = this.getConnection().createStatement();
+				ResultSet resultset = statement.executeQuery(prepareGenericGet(table, null, tabCondition, output).ToString());
+				while (resultset.next())
+				{
+					Hashtable hashtable = new Hashtable();
+					for (int i = 0; i < output.Length; i++)
+					{
+						string s = getArgsRetour(getArgs(output[i]));
+						string s_1_ = resultset.getString(i + 1);
+						if (s_1_ == null)
+							continue;
+						if (s.Equals("DBLOB") || s.Equals("ACL"))
+							hashtable.put(s, CATBase64Utils.decode(s_1_));
+						else
+							hashtable.put(s, s_1_);
+					}
+					enovcontainer.add(hashtable);
+				}
+				resultset.close();
+			}
+			finally
+			{
+				if (statement != null)
+					statement.close();
+			}
+			return enovcontainer;
+		}
+
 		public virtual void genericAdd(
 		  string table,
 		  Hashtable input)
@@ -204,10 +261,6 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 			Enumeration enumeration;
 			int i;
 			int i_4_;
-			int i_5_;
-			ByteArrayInputStream bytearrayinputstream;
-			int i_7_;
-			long l;
 			try
 			{
 				stringbuilder = new System.Text.StringBuilder("Insert into ");
@@ -243,41 +296,7 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 						_trace.traceText("connection has been initialized");
 				}
 				preparedstatement = this.con.prepareStatement(stringbuilder.ToString());
-				enumeration = input.keys();
-				for (i_5_ = 0; i_5_ < input.size(); i_5_++)
-				{
-					s = (string) (enumeration.nextElement());
-					if (input.@get(s) is sbyte[])
-					{
-						string s_8_ = CATBase64Utils.encode((sbyte[]) (input
-							.@get(s)));
-						bytearrayinputstream = new ByteArrayInputStream(
-							com.ms.vjsharp.lang.StringImpl.getBytes(s_8_));
-						i_7_ = bytearrayinputstream.available();
-						preparedstatement.setBinaryStream(i_5_ + 1,
-							bytearrayinputstream, i_7_);
-					}
-					else if (input.@get(s) is string)
-						preparedstatement.setString(i_5_ + 1,
-							(string) (input
-								.@get(s)));
-					else if (input.@get(s) is Timestamp)
-					{
-						l = ((java.util.Date) (Timestamp) (input.@get(s)))
-							.getTime();
-						Timestamp timestamp = new Timestamp(l);
-						preparedstatement.setTimestamp(i_5_ + 1,
-							timestamp);
-					}
-					else if (input.@get(s) is java.util.Date)
-					{
-						long l_11_ = ((java.util.Date) (input.@get(s))).getTime();
-						java.sql.Date date_12_ = new java.sql.Date(l_11_);
-						preparedstatement.setDate(i_5_ + 1,
-							date_12_);
-					}
-				}
-
+				this.setValues(preparedstatement, input);
 				preparedstatement.executeUpdate();
 				return;
 			}
@@ -319,6 +338,119 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 						throw (t);
 				}
 			}
+		}
+
+		private void setValues(
+		  PreparedStatement preparedstatement,
+		  Hashtable input)
+		{
+			string s;
+			Enumeration enumeration;
+			int i_5_;
+			ByteArrayInputStream bytearrayinputstream;
+			int i_7_;
+			long l;
+			enumeration = input.keys();
+			for (i_5_ = 0; i_5_ < input.size(); i_5_++)
+			{
+				s = (string) (enumeration.nextElement());
+				if (input.@get(s) is sbyte[])
+				{
+					string s_8_ = CATBase64Utils.encode((sbyte[]) (input
+						.@get(s)));
+					bytearrayinputstream = new ByteArrayInputStream(
+						com.ms.vjsharp.lang.StringImpl.getBytes(s_8_));
+					i_7_ = bytearrayinputstream.available();
+					preparedstatement.setBinaryStream(i_5_ + 1,
+						bytearrayinputstream, i_7_);
+				}
+				else if (input.@get(s) is string)
+					preparedstatement.setString(i_5_ + 1,
+						(string) (input
+							.@get(s)));
+				else if (input.@get(s) is Timestamp)
+				{
+					l = ((java.util.Date) (Timestamp) (input.@get(s)))
+						.getTime();
+					Timestamp timestamp = new Timestamp(l);
+					preparedstatement.setTimestamp(i_5_ + 1,
+						timestamp);
+				}
+				else if (input.@get(s) is java.util.Date)
+				{
+					long l_11_ = ((java.util.Date) (input.@get(s))).getTime();
+					java.sql.Date date_12_ = new java.sql.Date(l_11_);
+					preparedstatement.setDate(i_5_ + 1,
+						date_12_);
+				}
+			}
+
+		}
+
+		public virtual void genericUpdate(
+		  string table,
+		  Hashtable input,
+		  ENOVCondition[] tabCondition)
+		{
+			if (_trace.isTracing(0))
+				_trace.traceText(new System.Text.StringBuilder().Append("Called genericUpdate(").Append(table).Append(",")
+					.Append(input).
+					Append(")")
+					.ToString());
+			System.Text.StringBuilder stringbuilder = new System.Text.StringBuilder("Update ");
+			stringbuilder.Append(getArgsTable(table));
+			stringbuilder.Append(" set ");
+			Enumeration enumeration = input.keys();
+			for (int i = 0; i < input.size(); i++)
+			{
+				stringbuilder.Append(getArgs((string) (enumeration.nextElement())));
+				stringbuilder.Append(input.size() > i + 1 ? " = ?, " : " = ?");
+			}
+			PreparedStatement preparedstatement = this.getConnection().prepareStatement(appendConditions(stringbuilder, tabCondition).ToString());
+			try
+			{
+				this.setValues(preparedstatement, input);
+				preparedstatement.executeUpdate();
+			}
+			finally
+			{
+				preparedstatement.close();
+			}
+		}
+
+		public virtual void genericDelete(
+		  string table,
+		  ENOVCondition[] tabCondition)
+		{
+			if (_trace.isTracing(0))
+				_trace.traceText(new System.Text.StringBuilder().Append("Called genericDelete(").Append(table).Append(")").ToString());
+			System.Text.StringBuilder stringbuilder = new System.Text.StringBuilder("Delete from ");
+			stringbuilder.Append(getArgsTable(table));
+			this.ExecRequest(appendConditions(stringbuilder, tabCondition).ToString());
+		}
+
+		private System.Text.StringBuilder appendConditions(
+		  System.Text.StringBuilder stringbuilder,
+		  ENOVCondition[] tabCondition)
+		{
+			for (int j = 0; j < tabCondition.Length; j++)
+			{
+				stringbuilder.Append(j == 0 ? " where " : "  and ");
+				stringbuilder.Append(getArgs(tabCondition[j].getName()));
+				stringbuilder.Append(' ');
+				stringbuilder.Append(getArgs(tabCondition[j].getCondition()));
+				stringbuilder.Append(" '");
+				stringbuilder.Append(EscapeSqlLiteral(tabCondition[j].getValue()));
+				stringbuilder.Append("'");
+			}
+			return stringbuilder;
+		}
+
+		private Connection getConnection()
+		{
+			if (this.con == null && !this.connection())
+				_trace.traceText("con is null");
+			return this.con;
 		}
 
 		public virtual void createTableWS()
@@ -564,5 +696,20 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 		public com.quavanex.catjsystem.CATSetting _settings;
 
 		public Connection con;
+
+		// the logical names of both back ends: tables, columns and conditions
+		protected static void fillEquivalence(Hashtable equivalence, Hashtable equivalenceTable, Hashtable equivalenceRetour)
+		{
+			foreach (string s in "DOCUMENT WORKSPACE CONTAIN WSUSER WSHIERAR DOCMETA WSCHILDF DOCF WSUF".Split(' '))
+				equivalenceTable.put(s, s);
+			foreach (string s in ("DID DCHECK DPATH DNAME DCREATEUID DCREATEDATE DBLOB ICON MIMETYPE DOCSIZE DTIMESTAMP WID WNAME WOWNERID "
+				+ "WCREATEDATE ACL URL ICONPATH WLOCK ISEXPOSED ROOT SHORT_DESC LONG_DESC UID WSFATHERID WSCHILDID DMETA WFID WCID").Split(' '))
+			{
+				equivalence.put(s, s);
+				equivalenceRetour.put(s, s);
+			}
+			foreach (string s in "= <> < > <= >= LIKE".Split(' '))
+				equivalence.put(s, s);
+		}
 	}
 }
