@@ -384,7 +384,6 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 						date_12_);
 				}
 			}
-
 		}
 
 		public virtual void genericUpdate(
