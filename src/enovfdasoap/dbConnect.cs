@@ -81,9 +81,9 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					if (statement != null)
 						statement.close();
 				}
-				catch (SQLException t_1)
+				catch (SQLException t)
 				{
-					t_1.printStackTrace();
+					t.printStackTrace();
 					throw;
 				}
 			}
@@ -151,25 +151,25 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 				stringbuilder.Append(" where ");
 				for (int j = 0; j < tabCondition.Length; j++)
 				{
-					string s = getArgs(tabCondition[j].getCondition());
+					string condition = getArgs(tabCondition[j].getCondition());
 					if (tabCondition.Length > (j + 1))
 					{
-						string s_2 = getArgs(tabCondition[j].getName());
+						string column = getArgs(tabCondition[j].getName());
 						if (flag)
 						{
 							stringbuilder.Append(tableInstName);
 							stringbuilder.Append('.');
 						}
-						if (table.Equals("WSCHILDF") && s_2.Equals("WSFATHERID"))
+						if (table.Equals("WSCHILDF") && column.Equals("WSFATHERID"))
 							stringbuilder.Append("WFID ");
-						else if (table.Equals("WSCHILDF") && s_2.Equals("WSCHILDID"))
+						else if (table.Equals("WSCHILDF") && column.Equals("WSCHILDID"))
 							stringbuilder.Append("WCID ");
 						else
 						{
-							stringbuilder.Append(s_2);
+							stringbuilder.Append(column);
 							stringbuilder.Append(' ');
 						}
-						stringbuilder.Append(s);
+						stringbuilder.Append(condition);
 						stringbuilder.Append(" '");
 						stringbuilder.Append(EscapeSqlLiteral(tabCondition[j].getValue())
 							);
@@ -182,17 +182,17 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 						stringbuilder.Append(tableInstName);
 						stringbuilder.Append('.');
 					}
-					string s_3 = getArgs(tabCondition[j].getName());
-					if (table.Equals("WSCHILDF") && s_3.Equals("WSFATHERID"))
+					string lastColumn = getArgs(tabCondition[j].getName());
+					if (table.Equals("WSCHILDF") && lastColumn.Equals("WSFATHERID"))
 						stringbuilder.Append("WFID ");
-					else if (table.Equals("WSCHILDF") && s_3.Equals("WSCHILDID"))
+					else if (table.Equals("WSCHILDF") && lastColumn.Equals("WSCHILDID"))
 						stringbuilder.Append("WCID ");
 					else
 					{
-						stringbuilder.Append(s_3);
+						stringbuilder.Append(lastColumn);
 						stringbuilder.Append(' ');
 					}
-					stringbuilder.Append(s);
+					stringbuilder.Append(condition);
 					stringbuilder.Append(" '");
 					stringbuilder.Append(EscapeSqlLiteral(tabCondition[j].getValue())
 						);
@@ -224,14 +224,14 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					Hashtable hashtable = new Hashtable();
 					for (int i = 0; i < output.Length; i++)
 					{
-						string s = getArgsRetour(getArgs(output[i]));
-						string s_1_ = resultset.getString(i + 1);
-						if (s_1_ == null)
+						string key = getArgsRetour(getArgs(output[i]));
+						string value = resultset.getString(i + 1);
+						if (value == null)
 							continue;
-						if (s.Equals("DBLOB") || s.Equals("ACL"))
-							hashtable.put(s, CATBase64Utils.decode(s_1_));
+						if (key.Equals("DBLOB") || key.Equals("ACL"))
+							hashtable.put(key, CATBase64Utils.decode(value));
 						else
-							hashtable.put(s, s_1_);
+							hashtable.put(key, value);
 					}
 					enovcontainer.add(hashtable);
 				}
@@ -260,7 +260,7 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 			string s;
 			Enumeration enumeration;
 			int i;
-			int i_4_;
+			int j;
 			try
 			{
 				stringbuilder = new System.Text.StringBuilder("Insert into ");
@@ -279,11 +279,11 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 				}
 
 				stringbuilder.Append(" values (");
-				for (i_4_ = 0; i_4_ < input.size(); i_4_++)
+				for (j = 0; j < input.size(); j++)
 				{
-					if (input.size() > i_4_ + 1)
+					if (input.size() > j + 1)
 						stringbuilder.Append(" ?,");
-					if (input.size() == i_4_ + 1)
+					if (input.size() == j + 1)
 						stringbuilder.Append(" ?)");
 				}
 
@@ -326,11 +326,11 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					if (preparedstatement != null)
 						preparedstatement.close();
 				}
-				catch (SQLException sqle_13_)
+				catch (SQLException sqle)
 				{
-					sqle_13_.printStackTrace();
+					sqle.printStackTrace();
 					if (t == null)
-						t = sqle_13_;
+						t = sqle;
 				}
 				finally
 				{
@@ -346,12 +346,12 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 		{
 			string s;
 			Enumeration enumeration;
-			int i_5_;
+			int i;
 			ByteArrayInputStream bytearrayinputstream;
 			int i_7_;
 			long l;
 			enumeration = input.keys();
-			for (i_5_ = 0; i_5_ < input.size(); i_5_++)
+			for (i = 0; i < input.size(); i++)
 			{
 				s = (string) (enumeration.nextElement());
 				if (input.@get(s) is sbyte[])
@@ -361,11 +361,11 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					bytearrayinputstream = new ByteArrayInputStream(
 						com.ms.vjsharp.lang.StringImpl.getBytes(s_8_));
 					i_7_ = bytearrayinputstream.available();
-					preparedstatement.setBinaryStream(i_5_ + 1,
+					preparedstatement.setBinaryStream(i + 1,
 						bytearrayinputstream, i_7_);
 				}
 				else if (input.@get(s) is string)
-					preparedstatement.setString(i_5_ + 1,
+					preparedstatement.setString(i + 1,
 						(string) (input
 							.@get(s)));
 				else if (input.@get(s) is Timestamp)
@@ -373,14 +373,14 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					l = ((java.util.Date) (Timestamp) (input.@get(s)))
 						.getTime();
 					Timestamp timestamp = new Timestamp(l);
-					preparedstatement.setTimestamp(i_5_ + 1,
+					preparedstatement.setTimestamp(i + 1,
 						timestamp);
 				}
 				else if (input.@get(s) is java.util.Date)
 				{
 					long l_11_ = ((java.util.Date) (input.@get(s))).getTime();
 					java.sql.Date date_12_ = new java.sql.Date(l_11_);
-					preparedstatement.setDate(i_5_ + 1,
+					preparedstatement.setDate(i + 1,
 						date_12_);
 				}
 			}
@@ -458,7 +458,7 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 			SQLException t = null;
 			try
 			{
-				string s = new System.Text.StringBuilder().Append("CREATE TABLE ")
+				string createDocument = new System.Text.StringBuilder().Append("CREATE TABLE ")
 					.Append(ODTPREFIX)
 					.
 					Append("DOCUMENT  (  \"DID\" VARCHAR(512) NOT NULL,").Append("\"DCHECK\" VARCHAR(50) ,").Append("\"DPATH\" CLOB(1048576) NOT LOGGED ,").Append("\"DNAME\" VARCHAR(512) NOT NULL ,").Append("\"DCREATEUID\" VARCHAR(100) NOT NULL ,").Append("\"DCREATEDATE\" DATE NOT NULL ,")
@@ -466,7 +466,7 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					Append("\"DBLOB\" BLOB(41943040) NOT LOGGED,").Append("\"ICON\" VARCHAR(254) ,").Append("\"MIMETYPE\" VARCHAR(50),").Append("\"DOCSIZE\" VARCHAR(50),").Append("\"DTIMESTAMP\" TIMESTAMP)")
 					.
 					ToString();
-				string s_14_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+				string createWorkspace = new System.Text.StringBuilder().Append("CREATE TABLE ")
 					.Append(ODTPREFIX)
 					.
 					Append("WORKSPACE  (").Append("\"WID\" VARCHAR(512) NOT NULL , ").Append("\"WNAME\" VARCHAR(512) NOT NULL , ").Append("\"WOWNERID\" VARCHAR(100) NOT NULL , ").Append("\"WCREATEDATE\" DATE NOT NULL , ")
@@ -476,19 +476,19 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					Append("\"ISEXPOSED\" VARCHAR(2),").Append("\"ROOT\" VARCHAR(2), ").Append("\"SHORT_DESC\" CLOB(1048576) NOT LOGGED, ").Append("\"LONG_DESC\" CLOB(1048576) NOT LOGGED )")
 					.
 					ToString();
-				string s_15_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+				string createContain = new System.Text.StringBuilder().Append("CREATE TABLE ")
 					.Append(ODTPREFIX)
 					.
 					Append("CONTAIN  (").Append("\"DID\" VARCHAR(512) NOT NULL , ").Append("\"WID\" VARCHAR(512) NOT NULL , ").Append("\"DTIMESTAMP\" TIMESTAMP)")
 					.
 					ToString();
-				string s_16_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+				string createWsuser = new System.Text.StringBuilder().Append("CREATE TABLE ")
 					.Append(ODTPREFIX)
 					.
 					Append("WSUSER  (").Append("\"WID\" VARCHAR(512) NOT NULL, ").Append("\"UID\" VARCHAR(512) NOT NULL )")
 					.
 					ToString();
-				string s_17_ = new System.Text.StringBuilder().Append("CREATE TABLE ")
+				string createWshierar = new System.Text.StringBuilder().Append("CREATE TABLE ")
 					.Append(ODTPREFIX)
 					.
 					Append("WSHIERAR  (").Append("\"WSFATHERID\" VARCHAR(512) NOT NULL, ").Append("\"WSCHILDID\" VARCHAR(512) NOT NULL )")
@@ -507,99 +507,99 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("DOCUMENT")
 					.
 					ToString()))
-					this.ExecRequest(s);
+					this.ExecRequest(createDocument);
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WORKSPACE")
 					.
 					ToString()))
-					this.ExecRequest(s_14_);
+					this.ExecRequest(createWorkspace);
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("CONTAIN")
 					.
 					ToString()))
-					this.ExecRequest(s_15_);
+					this.ExecRequest(createContain);
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSUSER")
 					.
 					ToString()))
-					this.ExecRequest(s_16_);
+					this.ExecRequest(createWsuser);
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSHIERAR")
 					.
 					ToString()))
-					this.ExecRequest(s_17_);
+					this.ExecRequest(createWshierar);
 			}
-			catch (SQLException sqle_20_)
+			catch (SQLException sqle)
 			{
-				sqle_20_.printStackTrace();
-				t = sqle_20_;
+				sqle.printStackTrace();
+				t = sqle;
 			}
 			_trace.traceText("trying to migrate tables...");
 			try
 			{
-				string s = new System.Text.StringBuilder().Append("ALTER TABLE ")
+				string dropDriver = new System.Text.StringBuilder().Append("ALTER TABLE ")
 											   .Append(ODTPREFIX)
 											   .
 											   Append("DOCUMENT ")
 											   .Append("DROP COLUMN \"DRIVER\"")
 											   .ToString();
-				string s_21_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+				string dropV4dest = new System.Text.StringBuilder().Append("ALTER TABLE ")
 												.Append(ODTPREFIX)
 												.
 												Append("DOCUMENT ")
 												.Append("DROP COLUMN \"V4DEST\"")
 												.ToString();
-				string s_22_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+				string dropCsslevel = new System.Text.StringBuilder().Append("ALTER TABLE ")
 												.Append(ODTPREFIX)
 												.
 												Append("DOCUMENT ")
 												.Append("DROP COLUMN \"CSSLEVEL\"")
 												.ToString();
-				string s_23_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+				string dropUrlEncoded = new System.Text.StringBuilder().Append("ALTER TABLE ")
 									   .Append(ODTPREFIX)
 									   .
 									   Append("DOCUMENT ")
 									   .Append("DROP COLUMN \"URL_ENCODED\"")
 									   .ToString();
-				this.ExecRequest(s);
-				this.ExecRequest(s_21_);
-				this.ExecRequest(s_22_);
-				this.ExecRequest(s_23_);
+				this.ExecRequest(dropDriver);
+				this.ExecRequest(dropV4dest);
+				this.ExecRequest(dropCsslevel);
+				this.ExecRequest(dropUrlEncoded);
 			}
 			catch (SQLException)
 			{
 			}
 			try
 			{
-				string s = new System.Text.StringBuilder().Append("ALTER TABLE ")
+				string addDocumentTimestamp = new System.Text.StringBuilder().Append("ALTER TABLE ")
 											   .Append(ODTPREFIX)
 											   .
 											   Append("DOCUMENT ")
 											   .Append("ADD COLUMN DTIMESTAMP TIMESTAMP")
 											   .ToString();
-				this.ExecRequest(s);
-				string s_26_ = new System.Text.StringBuilder().Append("ALTER TABLE ")
+				this.ExecRequest(addDocumentTimestamp);
+				string addContainTimestamp = new System.Text.StringBuilder().Append("ALTER TABLE ")
 												.Append(ODTPREFIX)
 												.
 												Append("CONTAIN ")
 												.Append("ADD COLUMN DTIMESTAMP TIMESTAMP")
 												.ToString();
-				this.ExecRequest(s_26_);
+				this.ExecRequest(addContainTimestamp);
 			}
 			catch (SQLException)
 			{
 			}
 			try
 			{
-				string s = new System.Text.StringBuilder().Append("DROP VIEW ")
+				string dropDocf = new System.Text.StringBuilder().Append("DROP VIEW ")
 											   .Append(ODTPREFIX)
 											   .
 											   Append("DOCF")
 											   .ToString();
-				this.ExecRequest(s);
+				this.ExecRequest(dropDocf);
 			}
 			catch (SQLException)
 			{
 			}
 			try
 			{
-				string s = new System.Text.StringBuilder().Append("CREATE TABLE ")
+				string createDocmeta = new System.Text.StringBuilder().Append("CREATE TABLE ")
 											   .Append(ODTPREFIX)
 											   .
 											   Append("DOCMETA  (").Append("\"DID\" VARCHAR(512) NOT NULL, ")
@@ -608,13 +608,13 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("DOCMETA")
 					.
 					ToString()))
-					this.ExecRequest(s);
+					this.ExecRequest(createDocmeta);
 				java.lang.System.@out.println("...tables successfully created");
 			}
-			catch (SQLException sqle_34_)
+			catch (SQLException sqle)
 			{
-				sqle_34_.printStackTrace();
-				t = sqle_34_;
+				sqle.printStackTrace();
+				t = sqle;
 			}
 			if (t != null)
 				throw (t);
@@ -626,7 +626,7 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 			SQLException t = null;
 			try
 			{
-				string s = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("wschildf (WFID,WCID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ROOT,SHORT_DESC,LONG_DESC) ")
+				string createWschildf = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("wschildf (WFID,WCID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ROOT,SHORT_DESC,LONG_DESC) ")
 					.
 					Append("as select WSFATHERID,WSCHILDID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ROOT,SHORT_DESC,LONG_DESC ")
 					.
@@ -634,7 +634,7 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					.Append(ODTPREFIX).Append("wshierar wsh, ").Append(ODTPREFIX).Append("workspace ws where wsh.WSCHILDID=ws.wid")
 					.
 					ToString();
-				string s_35_ = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("docf (WID,DID,DPATH,DNAME,DCHECK,DCREATEUID,DCREATEDATE,DBLOB,MIMETYPE,DOCSIZE,DTIMESTAMP) ")
+				string createDocf = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("docf (WID,DID,DPATH,DNAME,DCHECK,DCREATEUID,DCREATEDATE,DBLOB,MIMETYPE,DOCSIZE,DTIMESTAMP) ")
 					.
 					Append("as select contain.WID,contain.DID,DPATH,DNAME,DCHECK,DCREATEUID,DCREATEDATE,DBLOB,MIMETYPE,DOCSIZE, contain.DTIMESTAMP ")
 					.
@@ -642,7 +642,7 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 					.Append(ODTPREFIX).Append("contain contain,").Append(ODTPREFIX).Append("document doc where contain.did=doc.did")
 					.
 					ToString();
-				string s_36_ = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("wsuf (WFID,WCID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ISEXPOSED,SHORT_DESC,LONG_DESC) ")
+				string createWsuf = new System.Text.StringBuilder().Append("create view ").Append(ODTPREFIX).Append("wsuf (WFID,WCID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ISEXPOSED,SHORT_DESC,LONG_DESC) ")
 					.
 					Append("as select WSFATHERID,WSCHILDID,WNAME,WOWNERID,WCREATEDATE,ACL,URL,ICONPATH,ISEXPOSED,SHORT_DESC,LONG_DESC ")
 					.
@@ -653,20 +653,20 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSCHILDF")
 					.
 					ToString()))
-					this.ExecRequest(s);
+					this.ExecRequest(createWschildf);
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("DOCF")
 					.
 					ToString()))
-					this.ExecRequest(s_35_);
+					this.ExecRequest(createDocf);
 				if (!this.con.getMetaData().tableExists(new System.Text.StringBuilder().Append(ODTPREFIX).Append("WSUF")
 					.
 					ToString()))
-					this.ExecRequest(s_36_);
+					this.ExecRequest(createWsuf);
 			}
-			catch (SQLException sqle_40_)
+			catch (SQLException sqle)
 			{
-				sqle_40_.printStackTrace();
-				t = sqle_40_;
+				sqle.printStackTrace();
+				t = sqle;
 			}
 			if (t != null)
 				throw (t);
