@@ -348,41 +348,27 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
 			Enumeration enumeration;
 			int i;
 			ByteArrayInputStream bytearrayinputstream;
-			int i_7_;
-			long l;
 			enumeration = input.keys();
 			for (i = 0; i < input.size(); i++)
 			{
 				s = (string) (enumeration.nextElement());
 				if (input.@get(s) is sbyte[])
 				{
-					string s_8_ = CATBase64Utils.encode((sbyte[]) (input
-						.@get(s)));
-					bytearrayinputstream = new ByteArrayInputStream(
-						com.ms.vjsharp.lang.StringImpl.getBytes(s_8_));
-					i_7_ = bytearrayinputstream.available();
+					bytearrayinputstream = new ByteArrayInputStream(com.ms.vjsharp.lang.StringImpl.getBytes(
+						CATBase64Utils.encode((sbyte[]) (input.@get(s)))));
 					preparedstatement.setBinaryStream(i + 1,
-						bytearrayinputstream, i_7_);
+						bytearrayinputstream, bytearrayinputstream.available());
 				}
 				else if (input.@get(s) is string)
 					preparedstatement.setString(i + 1,
 						(string) (input
 							.@get(s)));
 				else if (input.@get(s) is Timestamp)
-				{
-					l = ((java.util.Date) (Timestamp) (input.@get(s)))
-						.getTime();
-					Timestamp timestamp = new Timestamp(l);
 					preparedstatement.setTimestamp(i + 1,
-						timestamp);
-				}
+						new Timestamp(((Timestamp) (input.@get(s))).getTime()));
 				else if (input.@get(s) is java.util.Date)
-				{
-					long l_11_ = ((java.util.Date) (input.@get(s))).getTime();
-					java.sql.Date date_12_ = new java.sql.Date(l_11_);
 					preparedstatement.setDate(i + 1,
-						date_12_);
-				}
+						new java.sql.Date(((java.util.Date) (input.@get(s))).getTime()));
 			}
 		}
 
