@@ -352,7 +352,6 @@ namespace com.quavanex.enovfederationaccess.enovfdasoap
          return value.ToString().Replace("'", "''");
       }
 
-      // CS2
       private void PutBlobIn(ResultSet rs, sbyte[] blobdata)
       {
          Blob data = rs.getBlob(1);
