@@ -1,6 +1,6 @@
 // Stand-in for the maker's catjdbc (com.quavanex.catjsystem), which can't be had: JDBC-like calls
 // handed on to MySqlConnector, on a MariaDB server standing in for DB2 and Oracle with the dialect
-// rules of DESIGN.md: sql_mode, DB2's CLOB(n) NOT LOGGED, vendor error codes, the Oracle LOB locator.
+// rules: sql_mode, DB2's CLOB(n) NOT LOGGED, vendor error codes, the Oracle LOB locator.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each job through dbConnect (DB2) and OracleConnect (Oracle), on the MariaDB stand-in of stubs/mariadb.sh.
+// Each member of IFavoritesPersistency through dbConnect (DB2) and OracleConnect (Oracle), on the MariaDB stand-in of stubs/mariadb.sh.
 public class FavoritesTests
 {
 	static readonly sbyte[] Acl = { 0, -1, 65, 39, 127, -128 };
